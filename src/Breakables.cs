@@ -118,7 +118,7 @@ public class Breakables : MonoBehaviour {
 
     private void Collapse() {
         // Props with durability 1 or less use the lighter collapse sound.
-        SoundManager.PlaySE(durability <= 1 ? SoundManager.SeIds.Explode2 : SoundManager.SeIds.Explode);
+        SoundManager.PlaySE(durability <= 1 ? SoundManager.SeIds.Explode2 : SoundManager.SeIds.Explode4);
 
         World.getInstance().addScore(this.score);
         Destroy(gameObject);

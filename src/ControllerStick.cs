@@ -6,6 +6,7 @@ using System.Collections.Generic;
 /// EntryPercent gives -1..1 per axis.
 /// </summary>
 public class ControllerStick : MonoBehaviour {
+    public static class StickType { public const int Move = 1, Go = 2; }
     /// <summary>
     /// The static list outlives scene loads. Awake clears it and Start adds to it, so sticks from a
     /// previous scene are dropped.

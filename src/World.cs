@@ -832,10 +832,10 @@ public class World : MonoBehaviour
 					switch(remainTime)
 					{
 					case 0:
-						SoundManager.PlaySE(SoundManager.SeIds.CountdownTimeLimitBump);
+						SoundManager.PlaySE(SoundManager.SeIds.TimeOver);
 						break;
 					default:
-						SoundManager.PlaySE(SoundManager.SeIds.CountdownRest10);
+						SoundManager.PlaySE(SoundManager.SeIds.TimeLimit);
 						break;
 					}
 				}
