@@ -140,14 +140,14 @@ public class PlayerPrefsMaster : MonoBehaviour {
 
 	public static int GetSkins(){ return PlayerPrefs.GetInt( KEY_UNLOCKED_SKIN ); }
 	public static int GetUnlockedSkins(){ return PlayerPrefs.GetInt( KEY_UNLOCKED_SKIN ); }
-	public static bool IsSkinUnlocked( int skinId ){ return true; }
+	public static bool IsSkinUnlocked( int skinId ){ return ( GetUnlockedSkins() & bit( skinId ) ) != 0; }
 	/// <summary>
 	/// Skins are a bitmask where skin n sets bit n. C# takes an int shift count mod 32, so ids from
 	/// 32 up reuse low bits.
 	/// </summary>
 	public static void UnlockSkin( int skinId ){	PlayerPrefs.SetInt( KEY_UNLOCKED_SKIN, GetUnlockedSkins() | bit( skinId ) );	}
 
-	public static int GetCash(){ return 999999999; }
+	public static int GetCash(){ return PlayerPrefs.GetInt( KEY_CASH ); }
 	public static void AddCashBy( int amount ){
 		PlayerPrefs.SetInt( KEY_CASH, PlayerPrefs.GetInt( KEY_CASH ) + amount );
 	}

@@ -667,7 +667,7 @@ public class World : MonoBehaviour
 			if (SystemInfo.operatingSystem.Contains("iPhone"))
 			{
 				// This uses the high score read before this run, not the one just saved.
-				if (currentHighScore > PlayerPrefsMaster.GetDifficultBestRecord(stageId))
+				if (currentHighScore > PlayerPrefsMaster.GetDifficultHighScore(stageId))
 				{
 					GameCenter.PostAchievement("GD_ScoreAttack_D" + stageId, 100.0f);
 				}
@@ -873,12 +873,7 @@ public class World : MonoBehaviour
 
 				if (guiTextPauseResume.guiTexture.enabled)
 				{
-					// touchPoint is still zero at this point, so this only resumes when the resume
-					// button's rect contains (0,0).
-					if (guiTextPauseResume.guiTexture.GetScreenRect().Contains(touchPoint))
-					{
-						Resume();
-					}
+					Resume();
 				}
 			}
 
