@@ -1468,9 +1468,8 @@ public class TitleGUI : MonoBehaviour {
         World.stageId = stageId;
         World.gameMode = mode;
         LayerColor.GetInstance().Show(1, 1, () => {
-            // Recording starts only if the user toggled REC ON and the button is visible, which is
-            // only on iPhone.
-            if (buttonEveryPlay.guiText.text.Equals("REC ON") && buttonEveryPlay.guiText.enabled) {
+            // Recording starts only if the user toggled REC ON, which is only on iPhone.
+            if (buttonEveryPlay.guiText.text.Equals("REC ON") && SystemInfo.operatingSystem.Contains("iPhone")) {
                 Everyplay.StartRecording();
             }
             // Scenes must be named Stage<id>.

@@ -113,6 +113,7 @@ public class TitleTests : GameTest
         Assert.Equal(90, World.timeLimit);
         Assert.Equal(World.GameMode.ScoreAttack, World.gameMode);
         Assert.Equal("Stage1", Application.loadedLevelName);
+        Assert.Contains("recording started", Log);
         Assert.True(Log.IndexOf("recording started") < Log.IndexOf("scene Stage1"));
     }
 
