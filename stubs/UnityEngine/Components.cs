@@ -233,14 +233,10 @@ namespace UnityEngine
             Transform t = box.transform;
             Quaternion inv = Quaternion.Inverse(t.rotation);
             Vector3 o = inv * (origin - t.position), d = inv * dir;
-            Vector3 s = t.localScale;
-            for (Transform p = t.parent; p != null; p = p.parent)
-                s = Vector3.Scale(s, p.localScale);
+            Vector3 s = t.lossyScale;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             for (int i = 0; i < 3; i++) {
-                float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-                float ci = i == 0 ? box.center.x * s.x : i == 1 ? box.center.y * s.y : box.center.z * s.z;
-                float hi = Math.Abs((i == 0 ? box.size.x * s.x : i == 1 ? box.size.y * s.y : box.size.z * s.z) / 2);
+                float oi = o[i], di = d[i], ci = box.center[i] * s[i], hi = Math.Abs(box.size[i] * s[i] / 2);
                 if (Math.Abs(di) < 1e-7f) {
                     if (oi < ci - hi || oi > ci + hi)
                         return -1f;

@@ -216,7 +216,7 @@ namespace UnityEngine
             }
         }
 
-        Vector3 lossyScale { get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); } }
+        internal Vector3 lossyScale { get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); } }
 
         public Vector3 position
         {
