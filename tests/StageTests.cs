@@ -224,10 +224,10 @@ public class StageTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, "adcolony video")]
-    [InlineData(2, "chartboost show Default")]
+    [InlineData(0, "video ad shown")]
+    [InlineData(2, "cached ad show Default")]
     [InlineData(3, "ad interstitial load")]
-    public void TheAdCounterChoosesVideoChartboostOrAdMob(int counter, string ad)
+    public void TheAdCounterChoosesAVideoACachedAdOrAnInterstitial(int counter, string ad)
     {
         Play(TimeAttack);
         Run("trigger Marker1", "trigger Marker2");
@@ -238,8 +238,8 @@ public class StageTests : GameTest
         Run("tap 400 150");
         Frames(1.1f);
         Assert.Equal(ad == "ad interstitial load" ? 2 : 1, Count(ad));
-        Assert.Equal(ad == "adcolony video", Log.Contains("adcolony video"));
-        Assert.Equal(ad == "chartboost show Default", Log.Contains("chartboost show"));
+        Assert.Equal(ad == "video ad shown", Log.Contains("video ad shown"));
+        Assert.Equal(ad == "cached ad show Default", Log.Contains("cached ad show"));
         Assert.Equal(2, Count("scene Stage1"));
         Assert.Equal(counter + 1, TitleGUI.videoAdCall);
     }

@@ -44,7 +44,7 @@ public class TitleTests : GameTest
             Assert.Contains(first, p => p.StartsWith("/goatdrone/install?source=new&id="));
             Assert.Contains(first, p => p.StartsWith("/goatdrone/access?install=" + PlayerPrefsMaster.GetInstallationDate() + "&"));
             Assert.True(Log.IndexOf("/goatdrone/install?") < Log.IndexOf("/goatdrone/access?"));
-            foreach (string call in new[] { "bgm bgm_title", "ad banner load", "ad interstitial load", "chartboost cache Default", "adcolony configure", "social sign-in", "push initialize" })
+            foreach (string call in new[] { "bgm bgm_title", "ad banner load", "ad interstitial load", "cached ad cache Default", "video ad configure", "social sign-in", "push initialize" })
                 Assert.Contains(call, Log);
             Assert.Same(Find("ShopGoat1").transform, Find("OrbitCamera").GetComponent<SmoothOrbit>().target);
 

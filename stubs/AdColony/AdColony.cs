@@ -11,12 +11,12 @@ public static class AdColony
     // Set by a test alone, to reach the game's video branch.
     internal static bool videoAvailable;
 
-    public static void Configure(string version, string appId, string[] zoneIds) { Debug.Log("adcolony configure " + appId); }
+    public static void Configure(string version, string appId, string[] zoneIds) { Debug.Log("video ad configure " + appId); }
     public static bool IsVideoAvailable() { return videoAvailable; }
 
     public static void ShowVideoAd()
     {
-        Debug.Log("adcolony video");
+        Debug.Log("video ad shown");
         videoAvailable = false;
         if (OnVideoFinished != null)
             OnVideoFinished(false);

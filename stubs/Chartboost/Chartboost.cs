@@ -11,16 +11,16 @@ namespace Chartboost
         // Set by a test alone, to reach the game's other ad branch.
         internal static bool cached;
 
-        public static void init(string appId, string appSignature) { Debug.Log("chartboost init " + appId); }
-        public static void cacheInterstitial(string location) { Debug.Log("chartboost cache " + location); }
+        public static void init(string appId, string appSignature) { Debug.Log("cached ad init " + appId); }
+        public static void cacheInterstitial(string location) { Debug.Log("cached ad cache " + location); }
         public static bool hasCachedInterstitial(string location) { return cached; }
-        public static void pause(bool paused) { Debug.Log("chartboost pause " + paused); }
-        public static void destroy() { Debug.Log("chartboost destroy"); }
+        public static void pause(bool paused) { Debug.Log("cached ad pause " + paused); }
+        public static void destroy() { Debug.Log("cached ad destroy"); }
         public static bool onBackPressed() { return false; }
 
         public static void showInterstitial(string location)
         {
-            Debug.Log("chartboost show " + location);
+            Debug.Log("cached ad show " + location);
             cached = false;
             if (CBManager.didDismissInterstitialEvent != null)
                 CBManager.didDismissInterstitialEvent(location);
