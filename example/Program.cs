@@ -132,7 +132,7 @@ public class Host
     void Touch(string name, string message)
     {
         GameObject target = GameObject.Find(name);
-        Collider body = GameObject.FindGameObjectsWithTag("Player").Select(go => go.collider).FirstOrDefault(c => c != null && c.enabled && !c.isTrigger);
+        Collider body = ActiveBody();
         if (target == null || body == null) {
             Console.WriteLine("no " + (target == null ? name : "player body") + " here");
             return;
@@ -142,6 +142,12 @@ public class Host
         else
             target.SendMessage(message, body);
         Frame();
+    }
+
+    /// <summary>The collider of the player's active body: the one that is solid.</summary>
+    public static Collider ActiveBody()
+    {
+        return GameObject.FindGameObjectsWithTag("Player").Select(go => go.collider).FirstOrDefault(c => c != null && c.enabled && !c.isTrigger);
     }
 
     static void Show(string name)

@@ -90,7 +90,6 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string name) { return GameObject.Find(name); }
     protected static string Text(string name) { return Find(name).guiText.text; }
     protected static GameObject Drone { get { return Find("DroneGame1(Clone)"); } }
-    /// <summary>The player's active body: the one whose collider is solid.</summary>
-    protected static Rigidbody Body { get { return Array.Find(GameObject.FindGameObjectsWithTag("Player"), go => !go.collider.isTrigger).rigidbody; } }
+    protected static Rigidbody Body { get { return Host.ActiveBody().rigidbody; } }
     protected static GameObject Goat { get { return Find("GoatGame" + PlayerPrefsMaster.GetCurrentSkinGoat() + "(Clone)"); } }
 }
