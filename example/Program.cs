@@ -90,8 +90,7 @@ public class Host
             Show(w[1]);
             return true;
         case "prefs":
-            string file = Environment.GetEnvironmentVariable("GAME_PREFS_FILE") ?? "playerprefs.txt";
-            Console.Write(File.Exists(file) ? File.ReadAllText(file) : "");
+            Console.Write(File.Exists(PlayerPrefs.FilePath) ? File.ReadAllText(PlayerPrefs.FilePath) : "");
             return true;
         default:
             Console.WriteLine("unknown command: " + w[0]);

@@ -427,7 +427,8 @@ namespace UnityEngine
     {
         static Dictionary<string, string> values;
 
-        static string FilePath { get { return Environment.GetEnvironmentVariable("GAME_PREFS_FILE") ?? "playerprefs.txt"; } }
+        /// <summary>The prefs file; the host prints it.</summary>
+        public static string FilePath { get { return Environment.GetEnvironmentVariable("GAME_PREFS_FILE") ?? "playerprefs.txt"; } }
 
         static Dictionary<string, string> Values
         {
