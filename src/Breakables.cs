@@ -21,8 +21,8 @@ public class Breakables : MonoBehaviour {
     }
 
     void Update() {
-        //become trigger again once resting without gravity
-        if (rigidbody.useGravity)
+        //become trigger again once a woken (gravitied) prop rests
+        if (!rigidbody.useGravity)
             return;
 
         if (collider.isTrigger)
@@ -33,9 +33,8 @@ public class Breakables : MonoBehaviour {
 
         //decide to become trigger
         Vector3 velocity = rigidbody.velocity;
-        // This checks the signed sum of the components, not the speed. The timer is not reset when
-        // the sum rises above 0.5.
-        if (velocity.x + velocity.y + velocity.z <= 0.5f) {
+        // The timer is not reset when the speed rises above 0.5.
+        if (velocity.magnitude <= 0.5f) {
             becomeTriggerTo -= Time.deltaTime;
             if (becomeTriggerTo <= 0f) {
                 collider.isTrigger = true;
@@ -53,7 +52,7 @@ public class Breakables : MonoBehaviour {
                 return;
 
             if (contact.otherCollider.gameObject.tag == "Player") {
-                Damage(contact.thisCollider);
+                Damage(contact.otherCollider);
                 if (damageStack >= durability)
                     Collapse();
                 // Only the first player contact counts, so one collision applies damage once.

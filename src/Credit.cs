@@ -44,8 +44,7 @@ public class Credit : MonoBehaviour {
     }
 
     void Update() {
-        // Taps are polled before the finishing check, so the back button works during the final
-        // fade too.
+        // Taps are polled before the finishing check; once finishing, the back button does nothing.
         this.UpdateTap();
 
         if (finishing)
@@ -57,7 +56,7 @@ public class Credit : MonoBehaviour {
                 Application.LoadLevelAsync("Title");
             });
 
-            // Set once so the timed fade and scene load start only once.
+            // Set once so the fade and scene load start only once.
             finishing = true;
         }
     }
@@ -87,11 +86,12 @@ public class Credit : MonoBehaviour {
             p = Input.mousePosition;
         }
 
-        if (this.backButton.guiTexture.GetScreenRect().Contains(p)) {
+        if (!finishing && this.backButton.guiTexture.GetScreenRect().Contains(p)) {
             // The back button fades over 2 seconds, and the timed end over 1.
             LayerColor.GetInstance().Show(1f, 2f, delegate {
                 Application.LoadLevelAsync("Title");
             });
+            finishing = true;
         }
     }
 }

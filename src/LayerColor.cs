@@ -32,7 +32,7 @@ public class LayerColor : MonoBehaviour {
         // Starts fully covered so the scene can fade in from a solid screen.
         if (showFirst) {
             isDrawing = true;
-            fadeAlpha = 1f;
+            fadeAlpha = a = 1f;
         }
     }
 

@@ -240,7 +240,7 @@ public class Player : MonoBehaviour {
 				ChangeAnimatorState("walk");
 		else if( bottomHit.distance > airDistance )
 			ChangeAnimatorState("damage");
-		else if( Mathf.Abs(myGoat.rigidbody.velocity.x) + Mathf.Abs(myGoat.rigidbody.velocity.y) >= 0.2f )
+		else if( Mathf.Abs(myGoat.rigidbody.velocity.x) + Mathf.Abs(myGoat.rigidbody.velocity.z) >= 0.2f )
 			ChangeAnimatorState("walk");
 		else
 			ChangeAnimatorState("stand");

@@ -11,11 +11,16 @@ public class RotateRoom : MonoBehaviour {
 	private Transform	player;
 	private bool		moving;
 	private float		movedAngle;
+	// Kept here: angles read back from the room come normalised, and x past 90 would turn back.
+	private Vector3		angles;
+
+	void Start () {
+		angles = room.transform.eulerAngles;
+	}
 
 	void Update () {
 		if( !moving )
 			return;
-		Vector3 angles = room.transform.eulerAngles;
 		float targetAngle = speed * Time.deltaTime;
 		movedAngle += targetAngle;
 		// Trims the last step so the total is exactly 90. For example, with 85 already turned and

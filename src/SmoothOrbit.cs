@@ -21,9 +21,9 @@ public class SmoothOrbit : MonoBehaviour {
 		// puts a local z of -1 at 30 units.
 		transform.localScale = new Vector3(radius, radius, radius);
 
+		orbitCamera.transform.LookAt(target);
 		Vector3 camRot = orbitCamera.transform.rotation.eulerAngles;
 		camRot += cameraOffset;
-		orbitCamera.transform.LookAt(target);
 		orbitCamera.transform.rotation = Quaternion.Euler(camRot);
 		changingDistance = orbitCamera.transform.localPosition.z;
 	}

@@ -24,6 +24,7 @@ public class TitleGUI : MonoBehaviour {
     private int currentStageId = 1;
     private int currentShopPage = 1;
     private int unlockedStages = 1;
+    private bool noExternalStorage;
     private List<GameObject> goats = new List<GameObject>();
     private List<GameObject> drones = new List<GameObject>();
     private int selectedSkinGoat = 1;
@@ -92,12 +93,12 @@ public class TitleGUI : MonoBehaviour {
         float appVersion = 1;
         // OS取得
         string os = SystemInfo.operatingSystem;
-        // iOS reports something like "iPhone OS 8.1". Only the first character is parsed, so "8.1"
-        // gives 8 and a two-digit major such as "10.3" gives 1.
+        // iOS reports something like "iPhone OS 8.1". Only the major version is parsed, so "8.1"
+        // gives 8 and "10.3" gives 10.
         if (os.Contains("iPhone")) {
             osIdentifier = "iOS";
             osStr = osStr.Replace("iPhone OS ", string.Empty);
-            float.TryParse(osStr.Substring(0, 1), out osVersion);
+            float.TryParse(osStr.Split(new char[] {'.'})[0], out osVersion);
         } else {
             // Takes the text before the first '/'. When that part has at least three
             // space-separated tokens, the second-to-last one is parsed as the version. If parsing
@@ -147,7 +148,7 @@ public class TitleGUI : MonoBehaviour {
         if (os.Contains("iPhone")) {
             osIdentifier = "iOS";
             osStr = osStr.Replace("iPhone OS ", string.Empty);
-            float.TryParse(osStr.Substring(0, 1), out osVersion);
+            float.TryParse(osStr.Split(new char[] {'.'})[0], out osVersion);
         } else {
             osStr = osStr.Split(new char[] {'/'})[0];
             string[] stringSplits = osStr.Split(new char[] {' '});
@@ -170,14 +171,18 @@ public class TitleGUI : MonoBehaviour {
         SoundManager.ResumeBGM();
     }
 
+    void OnGUI() {
+        if (noExternalStorage)
+            GUI.Label(new Rect(10, 10, Screen.width-10, 20),
+                      "External storage is not available!");
+    }
+
     void Awake() {
         if (GooglePlayDownloader.RunningOnAndroid()) {
             string expPath = GooglePlayDownloader.GetExpansionFilePath();
             if (expPath == null) {
-                // GUI.Label only draws inside OnGUI, so called from Awake this message does not
-                // appear.
-                GUI.Label(new Rect(10, 10, Screen.width-10, 20),
-                          "External storage is not available!");
+                // GUI calls work only inside OnGUI, which shows the message.
+                noExternalStorage = true;
             } else
             if (GooglePlayDownloader.GetMainOBBPath(expPath) == null ||
                 GooglePlayDownloader.GetPatchOBBPath(expPath) == null) {
@@ -1273,10 +1278,11 @@ public class TitleGUI : MonoBehaviour {
             if (SystemInfo.operatingSystem.Contains("iPhone")) {
                 APUnityPlugin.ShowAppliPromotionWall(string.Empty, false, true);
             } else {
-                AndroidJavaClass unityPluginWall = new AndroidJavaClass("com.amoad.amoadsdk.unity.WallPlugin");
-                AndroidJavaClass unityMainClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject unityActivity = unityMainClass.GetStatic<AndroidJavaObject>("currentActivity");
-                unityPluginWall.CallStatic("showWall", unityActivity);
+                using (AndroidJavaClass unityPluginWall = new AndroidJavaClass("com.amoad.amoadsdk.unity.WallPlugin"))
+                using (AndroidJavaClass unityMainClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaObject unityActivity = unityMainClass.GetStatic<AndroidJavaObject>("currentActivity")) {
+                    unityPluginWall.CallStatic("showWall", unityActivity);
+                }
             }
         } else if (buttonGameCenter.guiTexture.pixelInset.Contains(position)) {
             GameCenter.ShowLeaderboard();
@@ -1294,8 +1300,6 @@ public class TitleGUI : MonoBehaviour {
     }
 
     private void RespondAsShop(Vector2 position) {
-        // Escape only counts when a tap also happens this frame, because this handler runs only
-        // from UpdateTap.
         if (Input.GetKeyUp(KeyCode.Escape) || shopCancel.guiTexture.GetScreenRect().Contains(position)) {
             HideShop();
         } else if (shopReward.guiTexture.enabled && shopReward.guiTexture.GetScreenRect().Contains(position)) {
@@ -1480,6 +1484,11 @@ public class TitleGUI : MonoBehaviour {
 
     void Update() {
         string os = SystemInfo.operatingSystem;
+        // The back key leaves the shop or the stage select without a tap.
+        if (Input.GetKeyUp(KeyCode.Escape) && (stageSelectName.guiText.enabled || shopCancel.guiTexture.enabled)) {
+            UpdateTap(Vector2.zero);
+            return;
+        }
         // Touch input is used on phones, and mouse input on other platforms. Only the first touch
         // that begins in a frame is handled.
         if (os.Contains("iPhone") || os.Contains("Android")) {

@@ -532,8 +532,7 @@ public class World : MonoBehaviour
 
 		if (SystemInfo.operatingSystem.Contains("iPhone"))
 		{
-			// This compares the best record read before this run with the difficult record.
-			if (bestRecord < PlayerPrefsMaster.GetDifficultBestRecord(stageId))
+			if (time < PlayerPrefsMaster.GetDifficultBestRecord(stageId))
 			{
 				GameCenter.PostAchievement("GD_TimeAttack_D" + stageId, 100.0f);
 			}
@@ -666,8 +665,7 @@ public class World : MonoBehaviour
 
 			if (SystemInfo.operatingSystem.Contains("iPhone"))
 			{
-				// This uses the high score read before this run, not the one just saved.
-				if (currentHighScore > PlayerPrefsMaster.GetDifficultHighScore(stageId))
+				if (score > PlayerPrefsMaster.GetDifficultHighScore(stageId))
 				{
 					GameCenter.PostAchievement("GD_ScoreAttack_D" + stageId, 100.0f);
 				}

@@ -383,7 +383,7 @@ public class StageTests : GameTest
     }
 
     [Fact]
-    public void SlowHitsDoNoDamageButWakeThePropWhichFallsAndRests()
+    public void SlowHitsDoNoDamageButWakeThePropWhichFallsRestsAndTurnsBackIntoATrigger()
     {
         Play(FreeRun);
         GameObject prop = Find("Breakables");
@@ -393,9 +393,11 @@ public class StageTests : GameTest
         Assert.False(prop.collider.isTrigger);
         Assert.Equal(-2.95f, prop.transform.position.y, 3);
         Body.velocity = new Vector3(1, 0, 1);
-        Run("trigger Breakables");
+        Run("hit Breakables");
         Assert.Contains("effect BreakablesDamage(Clone)", Log);
         Assert.NotNull(Find("Breakables"));
+        Frames(3);
+        Assert.True(prop.collider.isTrigger);
     }
 
     [Fact]
@@ -430,6 +432,11 @@ public class StageTests : GameTest
         Frames(1.2f);
         Assert.Equal(90f, Find("RotateRoomRoom").transform.eulerAngles.y, 2);
         Assert.Equal(-2f, Find("RotateRoom").transform.position.y, 3);
+        RotateRoom rotate = Find("RotateRoom").GetComponent<RotateRoom>();
+        rotate.y = false;
+        rotate.x = true;
+        Run("trigger RotateRoom", "frames 72", "trigger RotateRoom", "frames 72");
+        Assert.Equal(-1f, (Find("RotateRoomRoom").transform.rotation * Vector3.up).y, 2);
 
         Run("trigger TriggerZoneEnable");
         Assert.NotNull(Find("TriggerZoneEnableTarget"));

@@ -64,6 +64,15 @@ public class TitleTests : GameTest
         Start(Android);
         Assert.Contains("expansion download asked for", Log);
         string folder = GooglePlayDownloader.GetExpansionFilePath();
+        Environment.SetEnvironmentVariable("GAME_EXPANSION_DIR", "/no-storage/expansion");
+        try {
+            Start(Android);
+            Run("tap 900 400");
+            Assert.Contains("label \"External storage is not available!\"", Screen);
+            Assert.Contains("Number \"STAGE 1\"", Screen);
+        } finally {
+            Environment.SetEnvironmentVariable("GAME_EXPANSION_DIR", folder);
+        }
         System.IO.Directory.CreateDirectory(folder);
         System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "main.1.game.obb"), "");
         System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "patch.1.game.obb"), "");

@@ -1,6 +1,8 @@
 // Stand-in for the expansion-file downloader (class GooglePlayDownloader). The expansion folder is
-// GAME_EXPANSION_DIR (by default "expansion" in the working folder); a main or patch file is one
-// named main.*.obb or patch.*.obb there. A download cannot be made here: asking for one is logged.
+// GAME_EXPANSION_DIR (by default "expansion" in the working folder), and the folder holding it
+// stands for the external storage: when that is missing, storage is not available. A main or
+// patch file is one named main.*.obb or patch.*.obb there. A download cannot be made here: asking
+// for one is logged.
 using System;
 using System.IO;
 using UnityEngine;
@@ -11,7 +13,8 @@ public static class GooglePlayDownloader
 
     public static string GetExpansionFilePath()
     {
-        return Environment.GetEnvironmentVariable("GAME_EXPANSION_DIR") ?? Path.GetFullPath("expansion");
+        string folder = Path.GetFullPath(Environment.GetEnvironmentVariable("GAME_EXPANSION_DIR") ?? "expansion");
+        return Directory.Exists(Path.GetDirectoryName(folder)) ? folder : null;
     }
 
     public static string GetMainOBBPath(string expansionPath) { return Find(expansionPath, "main."); }

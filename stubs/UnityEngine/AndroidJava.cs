@@ -1,8 +1,9 @@
 // Stand-in for the engine's Java bridge (UnityEngine.AndroidJavaClass / AndroidJavaObject). There
-// is no Java side here: each call is logged with its class, member and arguments.
+// is no Java side here: each call is logged with its class, member and arguments, and there is no
+// Java reference to release.
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         protected string className;
 
@@ -18,6 +19,8 @@ namespace UnityEngine
         {
             Debug.Log("java " + className + "." + method + "(" + string.Join(", ", args) + ")");
         }
+
+        public void Dispose() { }
 
         public override string ToString() { return className; }
     }

@@ -164,11 +164,12 @@ namespace UnityEngine
 
         internal static List<Drawn> drawn = new List<Drawn>();
 
-        // Drawing counts only inside OnGUI, as in the engine.
+        // As in the engine, drawing is only allowed inside OnGUI.
         static void Draw(Rect rect, string label)
         {
-            if (EngineHost.inGUI)
-                drawn.Add(new Drawn { rect = rect, color = color, label = label });
+            if (!EngineHost.inGUI)
+                throw new ArgumentException("GUI drawing called outside OnGUI");
+            drawn.Add(new Drawn { rect = rect, color = color, label = label });
         }
 
         public static void Label(Rect position, string text) { Draw(position, text); }
