@@ -26,14 +26,14 @@ public class World : MonoBehaviour
 	/// A value of 0 or less means no limit: the timer counts up and a run can never time out.
 	/// </summary>
 	public static float timeLimit;
-	private System.Collections.Generic.List<int> keyIds = new System.Collections.Generic.List<int>();
+	private List<int> keyIds = new List<int>();
 	public Transform ground;
 	private GameObject underlay;
 	private GameObject guiTexturePause;
-	private GameObject guiTextPauseResume;
-	private GameObject guiTextPauseTitle;
-	private GameObject guiTextFinishRetry;
-	private GameObject guiTextFinishTitle;
+	private GameObject guiTexturePauseResume;
+	private GameObject guiTexturePauseTitle;
+	private GameObject guiTextureFinishRetry;
+	private GameObject guiTextureFinishTitle;
 	private GameObject guiTextTime;
 	private GameObject guiTextScore;
 	private GameObject guiTextCash;
@@ -185,21 +185,21 @@ public class World : MonoBehaviour
 		guiTextResult.guiText.pixelOffset = new Vector2(Screen.width / 2 - guiTextResult.guiText.GetScreenRect().width / 2, headerBg.guiTexture.pixelInset.y - 64);
 		guiTextResult.tag = "GameFinish";
 
-		guiTextPauseResume = CreateGUITexture("GUI/Pause/Resume", "png/03_game_stop_bt_resume_off");
-		guiTextPauseTitle = CreateGUITexture("GUI/Pause/Title", "png/03_game_stop_bt_title_off");
-		guiTextPauseResume.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTextPauseResume.guiTexture.pixelInset.width / 2, Screen.height / 2 + 1, guiTextPauseResume.guiTexture.pixelInset.width, guiTextPauseResume.guiTexture.pixelInset.height);
-		guiTextPauseTitle.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTextPauseTitle.guiTexture.pixelInset.width / 2, Screen.height / 2 - guiTextPauseTitle.guiTexture.pixelInset.height - 1, guiTextPauseTitle.guiTexture.pixelInset.width, guiTextPauseTitle.guiTexture.pixelInset.height);
-		guiTextPauseResume.tag = "GamePause";
-		guiTextPauseTitle.tag = "GamePause";
+		guiTexturePauseResume = CreateGUITexture("GUI/Pause/Resume", "png/03_game_stop_bt_resume_off");
+		guiTexturePauseTitle = CreateGUITexture("GUI/Pause/Title", "png/03_game_stop_bt_title_off");
+		guiTexturePauseResume.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTexturePauseResume.guiTexture.pixelInset.width / 2, Screen.height / 2 + 1, guiTexturePauseResume.guiTexture.pixelInset.width, guiTexturePauseResume.guiTexture.pixelInset.height);
+		guiTexturePauseTitle.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTexturePauseTitle.guiTexture.pixelInset.width / 2, Screen.height / 2 - guiTexturePauseTitle.guiTexture.pixelInset.height - 1, guiTexturePauseTitle.guiTexture.pixelInset.width, guiTexturePauseTitle.guiTexture.pixelInset.height);
+		guiTexturePauseResume.tag = "GamePause";
+		guiTexturePauseTitle.tag = "GamePause";
 
-		guiTextFinishRetry = CreateGUITexture("GUI/Finish/Resume", "png/04_result_bt_retry_off");
-		guiTextFinishTitle = CreateGUITexture("GUI/Finish/Title", "png/04_result_bt_title_off");
+		guiTextureFinishRetry = CreateGUITexture("GUI/Finish/Resume", "png/04_result_bt_retry_off");
+		guiTextureFinishTitle = CreateGUITexture("GUI/Finish/Title", "png/04_result_bt_title_off");
 		// The retry and title buttons sit side by side around the screen centre with a 2 px gap,
 		// 100 px above the bottom.
-		guiTextFinishRetry.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTextFinishRetry.guiTexture.pixelInset.width - 1, 100, guiTextFinishRetry.guiTexture.pixelInset.width, guiTextFinishRetry.guiTexture.pixelInset.height);
-		guiTextFinishTitle.guiTexture.pixelInset = new Rect(Screen.width / 2 + 1, guiTextFinishRetry.guiTexture.pixelInset.y, guiTextFinishTitle.guiTexture.pixelInset.width, guiTextFinishTitle.guiTexture.pixelInset.height);
-		guiTextFinishRetry.tag = "GameFinish";
-		guiTextFinishTitle.tag = "GameFinish";
+		guiTextureFinishRetry.guiTexture.pixelInset = new Rect(Screen.width / 2 - guiTextureFinishRetry.guiTexture.pixelInset.width - 1, 100, guiTextureFinishRetry.guiTexture.pixelInset.width, guiTextureFinishRetry.guiTexture.pixelInset.height);
+		guiTextureFinishTitle.guiTexture.pixelInset = new Rect(Screen.width / 2 + 1, guiTextureFinishRetry.guiTexture.pixelInset.y, guiTextureFinishTitle.guiTexture.pixelInset.width, guiTextureFinishTitle.guiTexture.pixelInset.height);
+		guiTextureFinishRetry.tag = "GameFinish";
+		guiTextureFinishTitle.tag = "GameFinish";
 
 		// FindGameObjectsWithTag only returns active objects. Everything is created active, so all
 		// overlay elements are found and hidden here.
@@ -293,8 +293,7 @@ public class World : MonoBehaviour
 			}
 			foreach (GameObject marker in GameObject.FindGameObjectsWithTag("Markers"))
 			{
-				// TimeAttack keeps only the first marker active. The field name is used as it
-				// stands.
+				// TimeAttack keeps only the first marker active.
 				if (!marker.GetComponent<Marker>().isFirstMatker)
 				{
 					marker.SetActive(false);
@@ -323,13 +322,13 @@ public class World : MonoBehaviour
 		case 4:
 			break;
 		case 3:
-			foreach (GameObject cg in Object.FindObjectsOfType<GameObject>())
+			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
 			{
-				if (cg.name != "CanonBall")
+				if (go.name != "CanonBall")
 				{
 					continue;
 				}
-				cg.SetActive(false);
+				go.SetActive(false);
 			}
 			break;
 		}
@@ -502,17 +501,17 @@ public class World : MonoBehaviour
 			guiTextResult.guiText.text = "NEW RECORD : \n" + (time.ToString("F2"));
 			if (SystemInfo.operatingSystem.Contains("iPhone"))
 			{
-				if (stageId < 4)
+				if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 				{
 					guiTextResult.guiText.text += "\nUNLOCKED NEXT STAGE !";
 				}
 				// Only iPhone builds unlock stageId + 1. This is also called for stage 4;
 				// UnlockStageIfNeeded gets 5 and the message is skipped.
-				PlayerPrefsMaster.UnlockStageIfNeeded((int)(stageId + 1));
+				PlayerPrefsMaster.UnlockStageIfNeeded(stageId + 1);
 			}
 			else
 			{
-				if (stageId < 4)
+				if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 				{
 					guiTextResult.guiText.text += "\nMORE STAGES COMING SOON !";
 				}
@@ -545,8 +544,8 @@ public class World : MonoBehaviour
 		guiTextTimeOver.guiText.enabled = false;
 		guiTextResult.guiText.enabled = true;
 		yield return new WaitForSeconds(3);
-		guiTextFinishTitle.guiTexture.enabled = true;
-		guiTextFinishRetry.guiTexture.enabled = true;
+		guiTextureFinishTitle.guiTexture.enabled = true;
+		guiTextureFinishRetry.guiTexture.enabled = true;
 		ShowEveryPlayModalIfNeeded("Time Attack Mode");
 	}
 
@@ -568,15 +567,15 @@ public class World : MonoBehaviour
 		guiTextTimeOver.guiText.text = "GREAT !!";
 		if (SystemInfo.operatingSystem.Contains("iPhone"))
 		{
-			if (stageId < 4)
+			if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 			{
 				guiTextTimeOver.guiText.text += "\nUNLOCKED NEXT STAGE !";
 			}
-			PlayerPrefsMaster.UnlockStageIfNeeded((int)(stageId + 1));
+			PlayerPrefsMaster.UnlockStageIfNeeded(stageId + 1);
 		}
 		else
 		{
-			if (stageId < 4)
+			if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 			{
 				guiTextTimeOver.guiText.text += "\nMORE STAGES COMING SOON !";
 			}
@@ -593,8 +592,8 @@ public class World : MonoBehaviour
 		guiTextTimeOver.guiText.enabled = true;
 		yield return new WaitForSeconds(3);
 		ShowEveryPlayModalIfNeeded("Find The Keys Mode");
-		guiTextFinishTitle.guiTexture.enabled = true;
-		guiTextFinishRetry.guiTexture.enabled = true;
+		guiTextureFinishTitle.guiTexture.enabled = true;
+		guiTextureFinishRetry.guiTexture.enabled = true;
 	}
 
 	/// <summary>
@@ -637,15 +636,15 @@ public class World : MonoBehaviour
 				guiTextResult.guiText.text = "NEW SCORE : " + score;
 				if (SystemInfo.operatingSystem.Contains("iPhone"))
 				{
-					if (stageId < 4)
+					if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 					{
 						guiTextResult.guiText.text += "\nNEXT STAGE UNLOCKED !";
 					}
-					PlayerPrefsMaster.UnlockStageIfNeeded((int)(stageId + 1));
+					PlayerPrefsMaster.UnlockStageIfNeeded(stageId + 1);
 				}
 				else
 				{
-					if (stageId < 4)
+					if (stageId < PlayerPrefsMaster.MAX_STAGE_ID)
 					{
 						guiTextResult.guiText.text += "\nMORE STAGES COMING SOON !";
 					}
@@ -669,7 +668,7 @@ public class World : MonoBehaviour
 				{
 					GameCenter.PostAchievement("GD_ScoreAttack_D" + stageId, 100.0f);
 				}
-				GameCenter.PostScore("GD_ScoreAttack" + stageId, (int)score);
+				GameCenter.PostScore("GD_ScoreAttack" + stageId, score);
 			}
 			ShowEveryPlayModalIfNeeded("Score Attack Mode");
 			break;
@@ -677,8 +676,8 @@ public class World : MonoBehaviour
 		guiTextResult.guiText.pixelOffset = new Vector2(Screen.width / 2 - guiTextResult.guiText.GetScreenRect().width / 2, guiTextResult.guiText.pixelOffset.y);
 		guiTextResult.guiText.enabled = true;
 		yield return new WaitForSeconds(3);
-		guiTextFinishRetry.guiTexture.enabled = true;
-		guiTextFinishTitle.guiTexture.enabled = true;
+		guiTextureFinishRetry.guiTexture.enabled = true;
+		guiTextureFinishTitle.guiTexture.enabled = true;
 	}
 
 	void Pause()
@@ -735,7 +734,7 @@ public class World : MonoBehaviour
 		ShowEveryPlayModalIfNeeded("");
 		// Fades to cover over 1 s and then shows an ad. Both the interstitial path and the video
 		// path reload the current scene. The interstitial path also requests the next AdMob ad.
-		LayerColor.GetInstance().Show(1.0f, 1.0f, delegate() { ShowAd((sender, e) => { TitleGUI.interstitial.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().AddKeyword("game").Build()); Application.LoadLevelAsync(Application.loadedLevelName); }, (canceld) => { Application.LoadLevelAsync(Application.loadedLevelName); }); });
+		LayerColor.GetInstance().Show(1.0f, 1.0f, delegate() { ShowAd((sender, e) => { TitleGUI.interstitial.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().AddKeyword("game").Build()); Application.LoadLevelAsync(Application.loadedLevelName); }, (canceled) => { Application.LoadLevelAsync(Application.loadedLevelName); }); });
 	}
 
 	void Title()
@@ -745,7 +744,7 @@ public class World : MonoBehaviour
 		// the title.
 		if (time >= 10.0f )
 		{
-			LayerColor.GetInstance().Show(1.0f, 1.0f, delegate() { ShowAd((sender, e) => { TitleGUI.interstitial.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().AddKeyword("game").Build()); Application.LoadLevelAsync("Title"); }, (canceld) => { Application.LoadLevelAsync("Title"); }); });
+			LayerColor.GetInstance().Show(1.0f, 1.0f, delegate() { ShowAd((sender, e) => { TitleGUI.interstitial.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().AddKeyword("game").Build()); Application.LoadLevelAsync("Title"); }, (canceled) => { Application.LoadLevelAsync("Title"); }); });
 		}
 		else
 		{
@@ -869,7 +868,7 @@ public class World : MonoBehaviour
 					return;
 				}
 
-				if (guiTextPauseResume.guiTexture.enabled)
+				if (guiTexturePauseResume.guiTexture.enabled)
 				{
 					Resume();
 				}
@@ -911,33 +910,33 @@ public class World : MonoBehaviour
 				return;
 			}
 		}
-		if (guiTextPauseResume.guiTexture.enabled)
+		if (guiTexturePauseResume.guiTexture.enabled)
 		{
-			if (guiTextPauseResume.guiTexture.GetScreenRect().Contains(touchPoint))
+			if (guiTexturePauseResume.guiTexture.GetScreenRect().Contains(touchPoint))
 			{
 				Resume();
 				return;
 			}
 		}
-		if (guiTextPauseTitle.guiTexture.enabled)
+		if (guiTexturePauseTitle.guiTexture.enabled)
 		{
-			if (guiTextPauseTitle.guiTexture.GetScreenRect().Contains(touchPoint))
+			if (guiTexturePauseTitle.guiTexture.GetScreenRect().Contains(touchPoint))
 			{
 				Title();
 				return;
 			}
 		}
-		if (guiTextFinishRetry.guiTexture.enabled)
+		if (guiTextureFinishRetry.guiTexture.enabled)
 		{
-			if (guiTextFinishRetry.guiTexture.GetScreenRect().Contains(touchPoint))
+			if (guiTextureFinishRetry.guiTexture.GetScreenRect().Contains(touchPoint))
 			{
 				Retry();
 				return;
 			}
 		}
-		if (guiTextFinishTitle.guiTexture.enabled)
+		if (guiTextureFinishTitle.guiTexture.enabled)
 		{
-			if (guiTextFinishTitle.guiTexture.GetScreenRect().Contains(touchPoint))
+			if (guiTextureFinishTitle.guiTexture.GetScreenRect().Contains(touchPoint))
 			{
 				Title();
 				return;
