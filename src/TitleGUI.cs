@@ -320,7 +320,7 @@ public class TitleGUI : MonoBehaviour {
         // Expects scene objects GoatGame1..GoatGame21. Each is renamed to ShopGoat<n> so
         // ShowShopDetail can find it, and physics is turned off so the display models stay in
         // place.
-        for (var i = 1; i <= 21; i++) {
+        for (var i = 1; i <= Skin.DRONE_ID_OFFSET; i++) {
             var go = GameObject.Find("GoatGame" + i);
             go.transform.position = Vector3.zero;
             go.transform.rotation = Quaternion.Euler(new Vector3(0, 180, 0));
@@ -769,7 +769,7 @@ public class TitleGUI : MonoBehaviour {
                                            );
         shopListPagerRight.guiTexture.pixelInset = new Rect(
                     Screen.width - shopListPagerRight.guiTexture.pixelInset.width,
-                    Screen.height - shopHeader.guiTexture.pixelInset.height - (shopListItemBg11.guiTexture.pixelInset.height + 2) * 4 - 2 - shopListPagerRight.guiTexture.pixelInset.height,
+                    Screen.height - shopHeader.guiTexture.pixelInset.height - (shopListItemBg11.guiTexture.pixelInset.height + 2) * SHOP_PP - 2 - shopListPagerRight.guiTexture.pixelInset.height,
                     shopListPagerRight.guiTexture.pixelInset.width,
                     shopListPagerRight.guiTexture.pixelInset.height
                 );
@@ -922,8 +922,8 @@ public class TitleGUI : MonoBehaviour {
         }
 
         int from = (currentShopPage - 1) * SHOP_PP;
-        // When the page has fewer than SHOP_PP skins the rest of page stays null. With 21 skins,
-        // page 6 holds only skin 21, and the loop below reads skin.id from the null slots.
+        // When the page has fewer than SHOP_PP skins the rest of page keeps default skins with id
+        // 0. With 21 skins, page 6 holds only skin 21, and the loop below blanks the other labels.
         for (int i = from; i <= from + SHOP_PP - 1; ++i) {
             if (i >= goatSkins.Count) {
                 break;
@@ -1031,7 +1031,7 @@ public class TitleGUI : MonoBehaviour {
         shopListPrices[2].guiText.text = "4.99";
         shopListPrices[3].guiText.text = string.Empty;
 
-        for (int i = 0; i < 4; ++i) {
+        for (int i = 0; i < SHOP_PP; ++i) {
             GUITexture listItemBg = shopListItemBgs[i].guiTexture;
             GUITexture iapListBg = iapListBgs[i].guiTexture;
             GUITexture iapListIcon = iapListIcons[i].guiTexture;
@@ -1082,7 +1082,7 @@ public class TitleGUI : MonoBehaviour {
         }
 
         // Undoes the 32 px label shift from ShowReward.
-        for (int i = 0; i < 4; ++i) {
+        for (int i = 0; i < SHOP_PP; ++i) {
             shopListItemBgs[i].guiTexture.enabled = true;
             shopListItemBgSelecteds[i].guiTexture.enabled = true;
 
@@ -1124,7 +1124,7 @@ public class TitleGUI : MonoBehaviour {
             equipped = PlayerPrefsMaster.GetCurrentSkinGoat() == shopViewingSkinId;
 
             foreach (GameObject x in goats) {
-                if (x.name.Equals("ShopGoat" + (shopViewingSkinId))) {
+                if (x.name.Equals("ShopGoat" + shopViewingSkinId)) {
                     x.SetActive(true);
                     break;
                 }
@@ -1132,15 +1132,15 @@ public class TitleGUI : MonoBehaviour {
 
             // Goat ids 1..21 fill shop pages of SHOP_PP (4) rows, so the row is (id - 1) % 4; id 6
             // sits in row 1 of page 2.
-            skinListPosition = (shopViewingSkinId - 1) % 4;
+            skinListPosition = (shopViewingSkinId - 1) % SHOP_PP;
         } else {
             // Drone ids are offset by 21 and drones holds only drone1, so only id 22 maps to an
             // existing entry.
-            viewGo = drones[skin.id - 21 - 1];
-            equipped = PlayerPrefsMaster.GetCurrentSkinDrone() == shopViewingSkinId - 21;
+            viewGo = drones[skin.id - Skin.DRONE_ID_OFFSET - 1];
+            equipped = PlayerPrefsMaster.GetCurrentSkinDrone() == shopViewingSkinId - Skin.DRONE_ID_OFFSET;
 
             foreach (GameObject x in drones) {
-                if (x.name.Equals("ShopDrone" + (shopViewingSkinId - 21))) {
+                if (x.name.Equals("ShopDrone" + (shopViewingSkinId - Skin.DRONE_ID_OFFSET))) {
                     x.SetActive(true);
                     break;
                 }
@@ -1148,7 +1148,7 @@ public class TitleGUI : MonoBehaviour {
 
             // Drone ids start after the 21 goat ids, so id 22 is drone 1. (22 - 21) % 4 - 1 gives
             // row 0 for drone 1, but drone 4 gives row -1.
-            skinListPosition = (shopViewingSkinId - 21) % 4 - 1;
+            skinListPosition = (shopViewingSkinId - Skin.DRONE_ID_OFFSET) % SHOP_PP - 1;
         }
 
         viewGo.SetActive(true);
@@ -1190,8 +1190,8 @@ public class TitleGUI : MonoBehaviour {
         }
 
         // With only one stage unlocked there is nothing to page to, so both arrows stay hidden.
-        stageSelectRight.guiTexture.enabled = (unlockedStages > 1) ? true : false;
-        stageSelectLeft.guiTexture.enabled = (unlockedStages > 1) ? true : false;
+        stageSelectRight.guiTexture.enabled = unlockedStages > 1;
+        stageSelectLeft.guiTexture.enabled = unlockedStages > 1;
 
         RefreshStageSelect();
     }
@@ -1324,8 +1324,8 @@ public class TitleGUI : MonoBehaviour {
                     int newPos = SHOP_PP * (currentShopPage - 1) + oldPos + 1;
                     // The last page holds only id 21, so any row past it is clamped to the last
                     // goat.
-                    if (newPos > 21) {
-                        newPos = 21;
+                    if (newPos > Skin.DRONE_ID_OFFSET) {
+                        newPos = Skin.DRONE_ID_OFFSET;
                     }
                     ShowShopDetail(Skin.Get(newPos));
                 }
@@ -1334,8 +1334,8 @@ public class TitleGUI : MonoBehaviour {
                 RefreshShop();
                 int oldPos = (shopViewingSkinId - 1) % SHOP_PP;
                 int newPos = SHOP_PP * (currentShopPage - 1) + oldPos + 1;
-                if (newPos > 21) {
-                    newPos = 21;
+                if (newPos > Skin.DRONE_ID_OFFSET) {
+                    newPos = Skin.DRONE_ID_OFFSET;
                 }
                 ShowShopDetail(Skin.Get(newPos));
             }
@@ -1356,8 +1356,8 @@ public class TitleGUI : MonoBehaviour {
                     RefreshShop();
                     int oldPos = (shopViewingSkinId - 1) % SHOP_PP;
                     int newPos = SHOP_PP * (currentShopPage - 1) + oldPos + 1;
-                    if (newPos > 21) {
-                        newPos = 21;
+                    if (newPos > Skin.DRONE_ID_OFFSET) {
+                        newPos = Skin.DRONE_ID_OFFSET;
                     }
                     ShowShopDetail(Skin.Get(newPos));
                 }
@@ -1371,8 +1371,8 @@ public class TitleGUI : MonoBehaviour {
                 RefreshShop();
                 int oldPos = (shopViewingSkinId - 1) % SHOP_PP;
                 int newPos = SHOP_PP * (currentShopPage - 1) + oldPos + 1;
-                if (newPos > 21) {
-                    newPos = 21;
+                if (newPos > Skin.DRONE_ID_OFFSET) {
+                    newPos = Skin.DRONE_ID_OFFSET;
                 }
                 ShowShopDetail(Skin.Get(newPos));
             }
@@ -1395,18 +1395,18 @@ public class TitleGUI : MonoBehaviour {
             }
 
             // Ids up to 21 are goats and higher ids are drones, stored as id - 21.
-            if (shopViewingSkinId <= 21) {
+            if (shopViewingSkinId <= Skin.DRONE_ID_OFFSET) {
                 selectedSkinGoat = shopViewingSkinId;
                 PlayerPrefsMaster.SetCurrentSkinGoat(selectedSkinGoat);
             } else {
-                selectedSkinDrone = shopViewingSkinId - 21;
+                selectedSkinDrone = shopViewingSkinId - Skin.DRONE_ID_OFFSET;
                 PlayerPrefsMaster.SetCurrentSkinDrone(selectedSkinDrone);
             }
 
             RefreshShop();
             ShowShopDetail(Skin.Get(shopViewingSkinId));
         } else {
-            for (int i = 0; i < 4; ++i) {
+            for (int i = 0; i < SHOP_PP; ++i) {
                 if (shopListItemBgs[i].guiTexture.GetScreenRect().Contains(position)) {
                     // On page 0 the rows are the currency packs, and only rows 0..2 hold a pack.
                     if (currentShopPage == 0) {
@@ -1431,8 +1431,8 @@ public class TitleGUI : MonoBehaviour {
                     } else {
                         // Converts a page and row into a 1-based goat id. Page 2, row 1 gives 4 +
                         // 2 = 6. Ids past 21 are empty rows.
-                        int index = (currentShopPage - 1) * 4 + (i + 1);
-                        if (index > 21) {
+                        int index = (currentShopPage - 1) * SHOP_PP + (i + 1);
+                        if (index > Skin.DRONE_ID_OFFSET) {
                             break;
                         }
                         Skin skin = Skin.GetGoatSkin(index);
