@@ -52,7 +52,7 @@ public class PlayerPrefsMaster : MonoBehaviour {
 				case 18:	return new Skin( 18, SkinType.Goat, "BERRY SHEEP", 100 );
 				case 19:	return new Skin( 19, SkinType.Goat, "CAMO SHEEP", 500 );
 				case 20:	return new Skin( 20, SkinType.Goat, "THE HUMAN", 10000 );
-				case 21:	return new Skin( DRONE_ID_OFFSET, SkinType.Goat, "THE ZOMBEE", 20000 );
+				case 21:	return new Skin( 21, SkinType.Goat, "THE ZOMBEE", 20000 );
 				case 22:	return new Skin( 22, SkinType.Drone, "HI-TECH DRONE", 0 );
 				default:	return new Skin( 0, SkinType.None, string.Empty, 0 );
 			}
@@ -268,15 +268,15 @@ public class PlayerPrefsMaster : MonoBehaviour {
 
 	public static float GetAdventureTimeLimit( int stageId ){
 		// Only stages 2 and 3 override the limit; every other id gets 120.
-		float timeRim = 120;
+		float timeLimit = 120;
 		switch( stageId ){
 		case 2:
-			timeRim = 150;
+			timeLimit = 150;
 			break;
 		case 3:
-			timeRim = 210;
+			timeLimit = 210;
 			break;
 		}
-		return timeRim;
+		return timeLimit;
 	}
 }
