@@ -35,9 +35,9 @@ public class ControllerStick : MonoBehaviour {
     void Awake() {
         instances.Clear();
 
-        // Type 1 anchors to the left edge. Other types mirror from the right: width 1280,
+        // The Move stick anchors to the left edge. Other types mirror from the right: width 1280,
         // originalX 40, inset 128 gives x 1112.
-        float x = type == 1 ? this.originalX : Screen.width - this.originalX - guiTexture.pixelInset.width;
+        float x = type == StickType.Move ? this.originalX : Screen.width - this.originalX - guiTexture.pixelInset.width;
 
         guiTexture.pixelInset = new Rect(
             x,

@@ -168,14 +168,14 @@ public class SmoothFollow : MonoBehaviour
 		// If the player tap the left or right side of screen, do not set rotation
 		// because it handle in ControlStick.cs
 		//
-		Vector2 ent = ControllerStick.getInstance(1).EntryPercent();
-		Vector2 rotRight = ControllerStick.getInstance(2).EntryPercent();
+		Vector2 rotLeft = ControllerStick.getInstance(ControllerStick.StickType.Move).EntryPercent();
+		Vector2 rotRight = ControllerStick.getInstance(ControllerStick.StickType.Go).EntryPercent();
 
 		// Rotation eases back only while a stick is pushed; with both sticks neutral the pivot
 		// keeps its angle.
 		if (!dontFolow)
 		{
-			Vector2 control = new Vector2(Mathf.Abs(ent.x) + Mathf.Abs(rotRight.x), Mathf.Abs(ent.y) + Mathf.Abs(rotRight.y));
+			Vector2 control = new Vector2(Mathf.Abs(rotLeft.x) + Mathf.Abs(rotRight.x), Mathf.Abs(rotLeft.y) + Mathf.Abs(rotRight.y));
 
 			if (control.x > 0 || control.y > 0)
 			{
