@@ -31,7 +31,7 @@ public class Credit : MonoBehaviour {
         this.backButton.guiTexture.transform.position = new Vector3(0, 0, 0);
         // Zero x/y scale makes pixelInset alone set the button's screen size.
         this.backButton.guiTexture.transform.localScale = new Vector3(0, 0, 1f);
-        this.backButton.guiTexture.texture = (Texture)Resources.Load<Texture>("png/02_stageselect_bt_home_off");
+        this.backButton.guiTexture.texture = Resources.Load<Texture>("png/02_stageselect_bt_home_off");
         this.backButton.guiTexture.pixelInset = new Rect(0, 0, this.backButton.guiTexture.texture.width, this.backButton.guiTexture.texture.height);
         // Keeps the texture size and moves the button 12 px from the right edge and 16 px up from
         // the bottom.

@@ -173,7 +173,7 @@ public class Player : MonoBehaviour {
 			if( goatForm ) {
 				ChangeAnimatorState("stand");
 				SoundManager.PlaySE( SoundManager.SeIds.Goat1 );
-				cameraFollower.GetComponent<SmoothFollow>().ChangeTarget( myGoat, 0.8f, 0.4f );
+				cameraFollower.ChangeTarget( myGoat, 0.8f, 0.4f );
 				// Skips placing the bodies when the form was forced by IgnoreDrone.
 				if( droneIgnoreDuration <= 0 ){
 					Vector3 dronePos	= myDrone.transform.position;
@@ -191,7 +191,7 @@ public class Player : MonoBehaviour {
 			}
 			else {
 				ChangeAnimatorState("default");
-				cameraFollower.GetComponent<SmoothFollow>().ChangeTarget( myDrone, 1.5f, 0.1f );
+				cameraFollower.ChangeTarget( myDrone, 1.5f, 0.1f );
 				Vector3 dronePos	= myDrone.transform.position;
 				Vector3 droneVel	= myDrone.rigidbody.velocity;
 				// Lifts the drone by goatTranformDIstance and drops its vertical speed as it takes
